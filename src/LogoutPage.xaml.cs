@@ -32,7 +32,6 @@ public partial class LogoutPage : ContentPage
         // Cookies are assigned before Source, so the sign-out request is made with the shared
         // cookie container.
         WebViewLogout.Cookies = cookieContainer;
-        WebViewLogout.Navigated += WebViewLogout_Navigated;
         WebViewLogout.Source = _rootUrl + "/signout";
     }
 

@@ -3,9 +3,6 @@ using CYVANO.JobApp.Native.Extensions;
 using CYVANO.JobApp.Native.Models;
 using CYVANO.JobApp.Native.Resources.Strings;
 using CYVANO.JobApp.Native.Services;
-using CYVANO.JobApp.Native.Services.Http;
-using CYVANO.JobApp.Native.Services.Navigation;
-using CYVANO.JobApp.Native.Services.Notifications;
 using CYVANO.JobApp.Native.Telemetry;
 
 namespace CYVANO.JobApp.Native;

@@ -1,5 +1,3 @@
-using Android.Gms.Extensions;
-using Android.Gms.Tasks;
 using Microsoft.Azure.NotificationHubs.Messaging;
 using Firebase.Messaging;
 using Java.Lang;

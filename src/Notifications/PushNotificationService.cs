@@ -207,7 +207,7 @@ public partial class PushNotificationService
         // The tag combines tenant and employee ids, e.g. tenant 3 and employee 17 give
         // "...:user-id:3_17", so targeting by tag reaches one user even if employee ids repeat
         // across tenants.
-        string userId = string.Format(CultureInfo.InvariantCulture, "urn:www-dalvoliowfm-com:user-id:{0}_{1}", userDetails.TenantId, userDetails.EmployeeId);
+        string userId = string.Format(CultureInfo.InvariantCulture, PushNotificationConstants.UserIdTagTemplate, userDetails.TenantId, userDetails.EmployeeId);
         var platform = GetInstallationPlatform();
 
         var notificationHub = InitializeNotificationHub();

@@ -2,8 +2,10 @@ using System.Text.Json;
 using Android.Webkit;
 using CYVANO.JobApp.Native.Controls;
 using CYVANO.JobApp.Native.Geolocation;
+#if ANDROID
 using CYVANO.JobApp.Native.Platforms.Android.WebView;
 using CYVANO.JobApp.Native.Platforms.Android.WebView.ScriptHandlers;
+#endif
 using CYVANO.JobApp.Native.Services;
 using CYVANO.JobApp.Native.Telemetry;
 using Microsoft.Maui.Devices.Sensors;
@@ -93,7 +95,7 @@ public class CustomWebViewHandler : Microsoft.Maui.Handlers.WebViewHandler
     }
 
     #region Overidden Methods
-    
+#if ANDROID
     protected override Android.Webkit.WebView CreatePlatformView()
     {
         var webView = base.CreatePlatformView();
@@ -115,7 +117,7 @@ public class CustomWebViewHandler : Microsoft.Maui.Handlers.WebViewHandler
         
         return webView;
     }
-
+#endif
     #endregion
 
     #region Member Variables

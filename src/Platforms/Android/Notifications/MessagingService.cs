@@ -49,7 +49,7 @@ public class MessagingService : FirebaseMessagingService
         telemetryService.RecordEvent("BackgroundUpdateNotificationReceived", new Dictionary<string, object>{ { "Message Sent Time", message.SentTime.ToString() } });
 
         // Only a timestamp is stored; the web view refresh happens when other code reads this key.
-        Preferences.Set(PreferencesKeys.RequireWebViewRefresh, DateTime.UtcNow);
+        Preferences.Set(Constants.RequireWebViewRefresh, DateTime.UtcNow);
     }
 
     private void SendNotification(IDictionary<string, string> data)
