@@ -19,6 +19,23 @@ public class CookieManager
     public void SetCookie(string url, string value) => Container.SetCookies(new Uri(url), value);
 
     public string GetCookie(string url) => Container.GetCookieHeader(new Uri(url));
+
+    public void RemoveAllCookies()
+    {
+        foreach (Cookie cookie in Container.GetAllCookies())
+            cookie.Expired = true;
+    }
+}
+
+public class WebStorage
+{
+    public static WebStorage Instance { get; } = new();
+
+    public void DeleteAllData()
+    {
+        lock (WebView.s_localStorage)
+            WebView.s_localStorage.Clear();
+    }
 }
 
 /// <summary>What a page load tells the app, in the order the phone's browser tells it.</summary>
@@ -63,7 +80,7 @@ public class WebView : Views.View
         """;
 
     static readonly HttpClient s_http = new(new HttpClientHandler { CookieContainer = CookieManager.Instance.Container, AllowAutoRedirect = false });
-    static readonly Dictionary<string, Dictionary<string, string>> s_localStorage = [];
+    internal static readonly Dictionary<string, Dictionary<string, string>> s_localStorage = [];
 
     readonly List<string> _history = [];
     readonly Dictionary<string, object> _interfaces = [];
