@@ -91,6 +91,9 @@ public class WebView : Views.View
 
     public WebView() => _engine = NewEngine("about:blank");
 
+    /// <summary>The phone has a network; without one every load fails.</summary>
+    public static bool NetworkAvailable { get; set; } = true;
+
     public string? Url { get; private set; }
 
     public string? Title => _engine.Evaluate("document.title").ToString();
@@ -173,6 +176,8 @@ public class WebView : Views.View
                 _client.OnPageStarted(this, current);
                 if (load.IsCancellationRequested)
                     return;
+                if (!NetworkAvailable)
+                    throw new HttpRequestException("net::ERR_INTERNET_DISCONNECTED");
                 using var response = await s_http.GetAsync(current, load.Token);
                 if ((int)response.StatusCode is >= 300 and < 400 && response.Headers.Location is { } location)
                 {

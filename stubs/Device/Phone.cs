@@ -37,6 +37,7 @@ public sealed class Phone : IDisposable
     readonly PhoneGeolocation _geolocation = new();
     readonly PhoneApps _apps;
     readonly Queue<bool> _answers = new();
+    (TaskCompletionSource<bool> Answer, AlertArguments Alert)? _openAlert;
     readonly List<string> _reports = [];
     readonly List<PhoneWebViewHandler> _webViews = [];
     MauiContext? _context;
@@ -58,6 +59,7 @@ public sealed class Phone : IDisposable
             SetEssential(typeof(Email), "SetDefault", _apps);
             SetEssential(typeof(Geolocation), "SetDefault", _geolocation);
         });
+        Android.Webkit.WebView.NetworkAvailable = true;
         Android.Webkit.CookieManager.Instance.RemoveAllCookies();
         Android.Webkit.WebStorage.Instance.DeleteAllData();
         Firebase.Messaging.FirebaseMessaging.Instance.Token = FcmToken;
@@ -185,9 +187,17 @@ public sealed class Phone : IDisposable
     /// <summary>A background-update message arrives, stored as MessagingService stores it.</summary>
     public void BackgroundUpdate() => Run(() => Preferences.Default.Set(Constants.RequireWebViewRefresh, DateTime.UtcNow));
 
-    public void Offline() => Act(() => _connectivity.NetworkAccess = NetworkAccess.None);
+    public void Offline() => Act(() =>
+    {
+        Android.Webkit.WebView.NetworkAvailable = false;
+        _connectivity.NetworkAccess = NetworkAccess.None;
+    });
 
-    public void Online() => Act(() => _connectivity.NetworkAccess = NetworkAccess.Internet);
+    public void Online() => Act(() =>
+    {
+        Android.Webkit.WebView.NetworkAvailable = true;
+        _connectivity.NetworkAccess = NetworkAccess.Internet;
+    });
 
     public void SetPosition(double latitude, double longitude)
     {
@@ -197,12 +207,21 @@ public sealed class Phone : IDisposable
 
     public void DenyPosition() => _geolocation.PermissionDenied = true;
 
-    /// <summary>How the user answers the next alert: accept or cancel.</summary>
-    public void Answer(bool accept)
+    /// <summary>The user answers the open alert, or the next one: accept or cancel.</summary>
+    public void Answer(bool accept) => Act(() =>
     {
         lock (_answers)
-            _answers.Enqueue(accept);
-    }
+        {
+            if (_openAlert is not var (answer, alert))
+            {
+                _answers.Enqueue(accept);
+                return;
+            }
+            _openAlert = null;
+            _ui.Waiting--;
+            Close(answer, alert, accept);
+        }
+    });
 
     public void Sleep() => Act(() =>
     {
@@ -224,6 +243,8 @@ public sealed class Phone : IDisposable
         {
             var page = Page;
             var screen = new StringBuilder($"[{page.GetType().Name}]\n");
+            if (_openAlert is var (_, alert))
+                screen.AppendLine($"alert: {alert.Title}: {alert.Message}");
             var visible = Visible(page).ToList();
             var texts = visible.Select(element => element switch
             {
@@ -267,13 +288,30 @@ public sealed class Phone : IDisposable
         Reported?.Invoke(report);
     }
 
+    /// <summary>An alert stays open until the user answers it, unless an answer is already waiting.</summary>
     Task<bool> ShowAlert(Page page, AlertArguments alert)
     {
-        bool accept;
+        var buttons = string.Join("/", new[] { alert.Accept, alert.Cancel }.Where(b => b is not null));
+        Report($"alert \"{alert.Title}\": {alert.Message} [{buttons}]");
+        var answer = new TaskCompletionSource<bool>();
         lock (_answers)
-            accept = _answers.Count > 0 && _answers.Dequeue() && alert.Accept is not null;
-        Report($"alert \"{alert.Title}\": {alert.Message} [{string.Join("/", new[] { alert.Accept, alert.Cancel }.Where(b => b is not null))}] -> {(accept ? alert.Accept : alert.Cancel)}");
-        return Task.FromResult(accept);
+        {
+            if (_answers.Count > 0)
+                Close(answer, alert, _answers.Dequeue());
+            else
+            {
+                _openAlert = (answer, alert);
+                _ui.Waiting++;
+            }
+        }
+        return answer.Task;
+    }
+
+    void Close(TaskCompletionSource<bool> answer, AlertArguments alert, bool accept)
+    {
+        accept &= alert.Accept is not null;
+        Report($"answered {(accept ? alert.Accept : alert.Cancel)}");
+        answer.SetResult(accept);
     }
 
     void AttachAll(Element element)

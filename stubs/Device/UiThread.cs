@@ -25,6 +25,9 @@ public sealed class UiThread : SynchronizationContext, IDisposable
 
     public bool IsCurrent => Thread.CurrentThread == _thread;
 
+    /// <summary>async void methods that wait for the user, such as on an open alert; they do not count as work.</summary>
+    public int Waiting { get; set; }
+
     public override void Post(SendOrPostCallback d, object? state)
     {
         Interlocked.Increment(ref _busy);
@@ -73,7 +76,7 @@ public sealed class UiThread : SynchronizationContext, IDisposable
         var deadline = Environment.TickCount64 + timeoutMilliseconds;
         while (Environment.TickCount64 < deadline)
         {
-            var busy = Volatile.Read(ref _busy) > 0 || Volatile.Read(ref _asyncOperations) > 0 || Invoke(IsWorking);
+            var busy = Volatile.Read(ref _busy) > 0 || Volatile.Read(ref _asyncOperations) > Waiting || Invoke(IsWorking);
             if (busy)
                 Interlocked.Exchange(ref _lastWork, Environment.TickCount64);
             else if (Environment.TickCount64 - Interlocked.Read(ref _lastWork) > 150)

@@ -80,6 +80,12 @@ public static class PortalServer
         {
             if (SignedIn(context) is not { } user)
                 return Results.Unauthorized();
+            // A user without app access is refused and signed out of the identity pages.
+            if ((bool?)user["appAccess"] == false)
+            {
+                identities.TryRemove(context.Request.Cookies[IdentityCookie]!, out _);
+                return Results.StatusCode(StatusCodes.Status403Forbidden);
+            }
             var token = Guid.NewGuid().ToString("N");
             var expiresAt = DateTime.UtcNow.Add(sessionLength);
             sessions[token] = (user, expiresAt);
