@@ -20,6 +20,13 @@ public class CookieManager
 
     public string GetCookie(string url) => Container.GetCookieHeader(new Uri(url));
 
+    /// <summary>Drops the cookies that have no expiry, such as a sign-in that lasts while the browser runs.</summary>
+    public void RemoveSessionCookies()
+    {
+        foreach (Cookie cookie in Container.GetAllCookies().Where(cookie => cookie.Expires == DateTime.MinValue))
+            cookie.Expired = true;
+    }
+
     public void RemoveAllCookies()
     {
         foreach (Cookie cookie in Container.GetAllCookies())
