@@ -182,7 +182,7 @@ public sealed class Phone : IDisposable
     public void Link(string url) => Act(() => WeakReferenceMessenger.Default.Send(new NavigateFromDeeplink(new Uri(url).Segments.Last())));
 
     /// <summary>A notification is tapped, as MainActivity.OnNewIntent passes it on.</summary>
-    public void Notification(string? category) => Act(() => WeakReferenceMessenger.Default.Send(new NavigateFromPushNotification(category)));
+    public void Notification(string? category) => Act(() => WeakReferenceMessenger.Default.Send(new NavigateFromPushNotification(category!)));
 
     /// <summary>A background-update message arrives, stored as MessagingService stores it.</summary>
     public void BackgroundUpdate() => Run(() => Preferences.Default.Set(Constants.RequireWebViewRefresh, DateTime.UtcNow));
