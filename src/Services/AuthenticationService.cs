@@ -53,7 +53,7 @@ public class AuthenticationService
             throw new InvalidOperationException("The portal returned no session cookie.");
         }
 
-        _cookieContainer.SetCookies(new Uri(_rootUrl), cookie);
+        // The client's handler has put the cookie into the shared container already.
         var sessionCookie = _cookieContainer.GetCookies(new Uri(_rootUrl))[Constants.CookieKey]
             ?? throw new InvalidOperationException("The portal returned an expired session cookie.");
         Preferences.Default.Set(Constants.CookieKey, cookie);

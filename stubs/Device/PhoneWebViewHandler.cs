@@ -42,10 +42,8 @@ sealed class PhoneWebViewHandler : CustomWebViewHandler, IWebViewDelegate
 
     public void LoadUrl(string? url)
     {
-        if (string.IsNullOrEmpty(url))
-            return;
-        SyncCookiesToBrowser(url);
-        Browser?.LoadUrl(url);
+        if (!string.IsNullOrEmpty(url))
+            Browser?.LoadUrl(url);
     }
 
     public void LoadHtml(string? html, string? baseUrl) => Browser?.LoadDataWithBaseURL(baseUrl, html ?? "", "text/html", "UTF-8", null);
