@@ -76,7 +76,9 @@ public class AuthenticationService
 
     public void ClearUserSessionData()
     {
-        foreach (var cookie in _cookieContainer.GetAllCookies().Where(cookie => cookie.Name.StartsWith(Constants.CookieKey)))
+        // All of the user's cookies go, the portal's identity cookie too, so that the next sign-in
+        // sends none of them.
+        foreach (Cookie cookie in _cookieContainer.GetAllCookies())
         {
             cookie.Expired = true;
         }
