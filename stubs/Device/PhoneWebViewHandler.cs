@@ -1,7 +1,8 @@
 // Stand-in for MAUI's Android web view handler: the app's own CustomWebViewHandler whose platform
 // view is the phone's browser stand-in. It loads the view's Source, evaluates scripts, goes back and
-// reloads, syncs the view's Cookies with the browser around each load, and reports navigation back
-// to the view as MAUI's Android web view client and the app's own client do.
+// reloads, copies the view's Cookies into the browser when it loads the view's Source and takes the
+// browser's cookies back after each page, and reports navigation back to the view as MAUI's Android
+// web view client and the app's own client do.
 using System.Net;
 using CYVANO.JobApp.Native;
 using CYVANO.JobApp.Native.Controls;
@@ -42,8 +43,10 @@ sealed class PhoneWebViewHandler : CustomWebViewHandler, IWebViewDelegate
 
     public void LoadUrl(string? url)
     {
-        if (!string.IsNullOrEmpty(url))
-            Browser?.LoadUrl(url);
+        if (string.IsNullOrEmpty(url))
+            return;
+        SyncCookiesToBrowser(url);
+        Browser?.LoadUrl(url);
     }
 
     public void LoadHtml(string? html, string? baseUrl) => Browser?.LoadDataWithBaseURL(baseUrl, html ?? "", "text/html", "UTF-8", null);
@@ -82,7 +85,6 @@ sealed class PhoneWebViewHandler : CustomWebViewHandler, IWebViewDelegate
         {
             if (View is not { } webView)
                 return;
-            handler.SyncCookiesToBrowser(url);
             if (((IWebView)webView).Navigating(WebNavigationEvent.NewPage, url))
                 view.StopLoading();
         }
