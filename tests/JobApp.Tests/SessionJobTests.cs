@@ -76,10 +76,14 @@ public class SessionJobTests : PhoneTest
         Assert.Equal("LoginPage", PageName);
         Assert.False(StoredSession);
         Assert.Contains("answered Close", Phone.Reports);
+
+        SignIn("ben");
+        Assert.Equal("MainPage", PageName);
+        Assert.Contains("tabs: [Home] | Jobs | Schedule | Payslips | Menu", Screen);
     }
 
     [Fact]
-    public void Job9_SigningOutUnregistersClearsTheSessionAndRestartsOnce()
+    public void Job9_SigningOutUnregistersClearsTheSessionAndRestartsOnceForTheNextUser()
     {
         SignIn();
         Assert.Single(NotificationHubClient.GetInstallations("jobapp-hub"), i => i.PushChannel == Phone.FcmToken);
@@ -94,6 +98,11 @@ public class SessionJobTests : PhoneTest
         Assert.DoesNotContain(NotificationHubClient.GetInstallations("jobapp-hub"), i => i.PushChannel == Phone.FcmToken);
         Assert.False(StoredSession);
         Assert.False(ContainerSession);
+        Assert.DoesNotContain("jobapp-", Phone.Run(() => Android.Webkit.CookieManager.Instance.GetCookie(RootUrl)));
+
+        SignIn("ben");
+        Assert.Equal("MainPage", PageName);
+        Assert.Contains("tabs: [Home] | Jobs | Schedule | Payslips | Menu", Screen);
     }
 
     [Fact]
