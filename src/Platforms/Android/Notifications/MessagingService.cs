@@ -65,9 +65,9 @@ public class MessagingService : FirebaseMessagingService
             intent.PutExtra(key, data[key]);
         }
 
-        // With the same request code and no Update flag, an existing PendingIntent that matches
-        // this intent keeps its old extras.
-        using var pendingIntent = PendingIntent.GetActivity(this, PendingNotificationIntentRequestCode, intent, PendingIntentFlags.Immutable);
+        // With the same request code, an existing PendingIntent that matches this intent is reused;
+        // UpdateCurrent gives it this message's extras.
+        using var pendingIntent = PendingIntent.GetActivity(this, PendingNotificationIntentRequestCode, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
         var notificationTitle = AppResources.AppName;
         var notificationBody = data["msg"];
@@ -88,8 +88,8 @@ public class MessagingService : FirebaseMessagingService
             .SetVibrate(new long[] { 200, 400, 100, 400 });
         var managerCompat = NotificationManagerCompat.From(this);
         // The id comes from the body text, so a second message with the same text replaces the
-        // first notification and does not add another.
-        managerCompat.Notify(notificationBody.GetHashCode(), notificationBuilder.Build());
+        // first notification and does not add another, also after the app was restarted.
+        managerCompat.Notify(notificationBody.Aggregate(17, (hash, character) => unchecked(hash * 31 + character)), notificationBuilder.Build());
     }
 
     #endregion
