@@ -29,9 +29,9 @@ public partial class PreferencesMenu : ContentPage
 			Command = BackCommand
 		};
 
-		// Each OnAppearing adds another recognizer and never removes it, so returning to this page
-		// stacks taps that each pop a page.
-		BackIcon.GestureRecognizers.Add(backTap);
+		// The page can appear more than once; one recognizer is kept, so a tap pops one page.
+		if (BackIcon.GestureRecognizers.Count == 0)
+			BackIcon.GestureRecognizers.Add(backTap);
 
 		// Apply the current theme now, since RequestedThemeChanged only reports later changes.
 		SetComponentsTheme(Application.Current!.RequestedTheme);
