@@ -61,7 +61,7 @@ public partial class MainPage : ContentPage
         _configuration = configuration;
         InitializeComponent();
         BindingContext = navigationViewModel;
-#if DEBUG
+#if DEBUG && ANDROID
         Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
 #endif
         AppWebView.Cookies = _cookieContainer;
@@ -281,6 +281,8 @@ public partial class MainPage : ContentPage
                 {
                     _telemetryService.RecordException(e);
                 }
+
+                await Task.Delay(500);
             }
         }
 

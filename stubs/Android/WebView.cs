@@ -110,8 +110,6 @@ public class WebView : Views.View
 
     public bool IsDestroyed { get; private set; }
 
-    public static void SetWebContentsDebuggingEnabled(bool enabled) { }
-
     public void SetWebViewClient(WebViewClient client) => _client = client;
 
     public void AddJavascriptInterface(object obj, string name)
