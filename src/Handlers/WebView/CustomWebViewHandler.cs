@@ -96,23 +96,28 @@ public class CustomWebViewHandler : Microsoft.Maui.Handlers.WebViewHandler
 
     #region Overidden Methods
 #if ANDROID
+    private static bool _isWebViewClientMapped;
+
     protected override Android.Webkit.WebView CreatePlatformView()
     {
         var webView = base.CreatePlatformView();
 
-        // The mapping is appended each time a platform view is created, and it replaces the client
-        // with this handler's own.
+        // The mapper is shared by every web view, so the mapping is appended once; it replaces the
+        // client of each view with its own handler's.
+        if (_isWebViewClientMapped)
+            return webView;
+        _isWebViewClientMapped = true;
         Mapper.AppendToMapping("WebViewClient", (handler, view) =>
         {
-            // Note handler is not this, it is the parent class
+            // Note handler is not this, it is the handler of the view being mapped
             handler.PlatformView.Settings.UserAgentString = handler.PlatformView.Settings.UserAgentString + " rr-jobapp-webview";
             handler.PlatformView.Settings.JavaScriptEnabled = true;
             
-            handler.PlatformView.SetWebViewClient(new CustomWebViewClient(this, _telemetryService));
+            handler.PlatformView.SetWebViewClient(new CustomWebViewClient((CustomWebViewHandler)handler, _telemetryService));
             // Pages call this object through the name set in
             // AppConstants.CustomGeolocationScriptMessageHandlerName; the call needs JavaScript to
             // be enabled above.
-            handler.PlatformView.AddJavascriptInterface(new GeolocationScriptMessageHandler(this), AppConstants.CustomGeolocationScriptMessageHandlerName);
+            handler.PlatformView.AddJavascriptInterface(new GeolocationScriptMessageHandler((CustomWebViewHandler)handler), AppConstants.CustomGeolocationScriptMessageHandlerName);
         });
         
         return webView;
