@@ -71,8 +71,11 @@ public static class MauiProgram
         using var debugSettingsStream = Assembly.GetExecutingAssembly()
         .GetManifestResourceStream("CYVANO.JobApp.Native.appsettings.Debug.json");
 
-        // Build loads the stream at once, before the using disposes it at the end of this method.
+        // Build loads the streams at once, before the using disposes them at the end of this method.
+        // The debug settings, where the build holds them, override the others.
         _ = builder.Configuration.AddJsonStream(settingsStream).Build();
+        if (debugSettingsStream is not null)
+            _ = builder.Configuration.AddJsonStream(debugSettingsStream).Build();
 
         return builder;
     }
