@@ -63,9 +63,11 @@ public partial class PushNotificationService
             var installationId = GetNotificationInstallationID();
 
             // Deletes before creating so the installation is rebuilt from scratch with the current
-            // language and token; a failed delete is only recorded.
+            // language and token; a failed delete is only recorded. The delete drops the telemetry
+            // attribute, so it is set again once the installation exists.
             await DeleteNotificationHubInstallation(installationId);
             await CreateOrUpdateNotificationHubInstallation(userDetails, installationId);
+            _telemetryService.SetAttribute(TelemetryInstallationIdAttributeName, installationId);
 
             _telemetryService.RecordEvent("AzureDeviceInstallation_Successful");
         }
@@ -139,8 +141,8 @@ public partial class PushNotificationService
     public async Task<IEnumerable<PushNotificationConfiguration>> GetPushNotificationConfigurationAsync()
     {
         var rootUrl = _configuration.GetRootUrl();
-        var response = await _httpClient.SendAsync(
-            new HttpRequestMessage(HttpMethod.Get, $"{rootUrl}/push-notifications/configuration"));
+        using var request = new HttpRequestMessage(HttpMethod.Get, $"{rootUrl}/push-notifications/configuration");
+        using var response = await _httpClient.SendAsync(request);
         if (response.IsSuccessStatusCode)
         {
             var responseContent =
