@@ -69,8 +69,8 @@ public partial class LoginPage : ContentPage
         // stays on the portal's sign-in flow.
         if (e.Url.Contains("privacy-policy-rrjobapp"))
         {
-            await Launcher.OpenAsync(e.Url);
             e.Cancel = true;
+            await Launcher.OpenAsync(e.Url);
 
             return;
         }

@@ -104,7 +104,7 @@ public partial class SplashPage : ContentPage
                 await target.TranslateTo(0, (-1 * (target.Height + target.Y)), 250);
                 break;
             case Direction.Down:
-                await target.TranslateTo(0, parentLayout.Height - target.Height, 250);
+                await target.TranslateTo(0, parentLayout.Height - target.Y, 250);
                 break;
             default:
                 break;

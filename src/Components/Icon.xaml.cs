@@ -74,14 +74,14 @@ public partial class Icon
     }
     
     /// <summary>
-    /// A new tint behavior is added on each call without removing the earlier ones, so Behaviors
-    /// grows with every theme or source change.
+    /// The tint behavior of the earlier call is removed, so only the current colour applies.
     /// </summary>
     private void SetIconColor(AppTheme theme)
     {
         // Any theme other than Dark uses LightThemeColor.
         var color = theme == AppTheme.Dark ? DarkThemeColor : LightThemeColor;
         var viewBehavior = new IconTintColorBehavior { TintColor = color };
+        IconImage.Behaviors.Clear();
         IconImage.Behaviors.Add(viewBehavior);
     }
 }
