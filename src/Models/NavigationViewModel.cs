@@ -51,11 +51,11 @@ public class NavigationViewModel : INotifyPropertyChanged
         // Select the pinned navigation items
         var preferences = _navigationService.GetPinnedItemPreferences();
         // With no saved preference, the first three non-home items are pinned by default; saved
-        // ones keep their saved tab order. The take of three matches MaxCustomTabItemCount.
+        // ones keep their saved tab order.
         var pinnedItems = allNavigationItems
             .Where(item => !item.IsHomeItem && (preferences is null || preferences.Contains(item.Route)))
             .OrderBy(item => preferences?.ToList().IndexOf(item.Route))
-            .Take(3).ToList();
+            .Take(MaxCustomTabItemCount).ToList();
         foreach (var item in pinnedItems)
         {
             // Each pin is inserted before the last entry, so the menu item always stays at the end
