@@ -97,8 +97,8 @@ public class CustomWebView : Microsoft.Maui.Controls.WebView
         
         if (webView != null)
         {
-            var file = webView.Parent as Android.Views.ViewGroup;
-            file?.RemoveView(webView);
+            var parent = webView.Parent as Android.Views.ViewGroup;
+            parent?.RemoveView(webView);
             webView.Destroy();
         }
     }

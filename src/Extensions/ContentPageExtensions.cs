@@ -7,7 +7,7 @@ namespace CYVANO.JobApp.Native.Extensions
 {
     public static class ContentPageExtensions
     {
-        private const string StatusBarDarkColorkHex = "#292B30";
+        private const string StatusBarDarkColorHex = "#292B30";
         private const string StatusBarLightColorHex = "#FFFFFF";
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace CYVANO.JobApp.Native.Extensions
         {
             var statusBarColor = 
                 theme == AppTheme.Light ? Color.FromArgb(StatusBarLightColorHex)
-              : theme == AppTheme.Dark  ? Color.FromArgb(StatusBarDarkColorkHex)
+              : theme == AppTheme.Dark  ? Color.FromArgb(StatusBarDarkColorHex)
               : Color.FromArgb(StatusBarLightColorHex);
 
             var textColor = 
