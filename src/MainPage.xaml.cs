@@ -420,8 +420,7 @@ public partial class MainPage : ContentPage
             return;
         }
 
-        var urlString = e.Url;
-        if (Uri.TryCreate(urlString, default(UriCreationOptions), out var uri))
+        if (Uri.TryCreate(e.Url, default(UriCreationOptions), out var uri))
         {
             _currentUrl = uri;
             var route = uri.AbsolutePath.Substring(1).Split('/')[0];

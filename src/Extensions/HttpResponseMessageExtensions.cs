@@ -19,9 +19,7 @@ namespace CYVANO.JobApp.Native.Extensions
 
             // Several matching headers are joined with commas, for example "jobapp-web-auth=a;
             // path=/" and "jobapp-web-auth.1=b" become one string.
-            var cookie = string.Join(',', cookieHeaders);
-
-            return cookie;
+            return string.Join(',', cookieHeaders);
         }
     }
 }

@@ -185,8 +185,7 @@ public partial class PushNotificationService
         }
         catch (Exception e)
         {
-            var telemetryService = ServiceProviderHelper.GetService<Telemetry.ITelemetryService>();
-            telemetryService.RecordException(e);
+            _telemetryService.RecordException(e);
         }
     }
 
