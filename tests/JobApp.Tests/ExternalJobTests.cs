@@ -12,7 +12,7 @@ public class ExternalJobTests : PhoneTest
     Installation PhoneInstallation => Assert.Single(NotificationHubClient.GetInstallations("jobapp-hub"), i => i.PushChannel == Phone.FcmToken);
 
     [Fact]
-    public void Job12_ALinkOpensItsMappedRouteOnceTheMainPageExists()
+    public void ALinkOpensItsMappedRouteOnceTheMainPageExists()
     {
         Phone.Link("https://test.jobapp.example/app/my-schedule");
         SignIn();
@@ -26,7 +26,7 @@ public class ExternalJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job13_SignInInstallsThePhoneOnTheHubAndSignOutRemovesIt()
+    public void SignInInstallsThePhoneOnTheHubAndSignOutRemovesIt()
     {
         Phone.Run(() => CultureInfo.CurrentCulture = new CultureInfo("nl-NL"));
         SignIn();
@@ -43,7 +43,7 @@ public class ExternalJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job13_ANotificationOpensThePathOfItsCategory()
+    public void ANotificationOpensThePathOfItsCategory()
     {
         SignIn();
 
@@ -56,7 +56,7 @@ public class ExternalJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job16_ResumeReloadsTheMainPageAfterABackgroundUpdateUnlessItMustStay()
+    public void ResumeReloadsTheMainPageAfterABackgroundUpdateUnlessItMustStay()
     {
         SignIn();
         bool Reloaded()

@@ -14,7 +14,7 @@ public class MainPageJobTests : PhoneTest
     string Tabs => Screen.Split('\n').Single(line => line.StartsWith("tabs: "));
 
     [Fact]
-    public void Job3_ATabNavigatesThePortalAndAChangedAddressMarksItsTab()
+    public void ATabNavigatesThePortalAndAChangedAddressMarksItsTab()
     {
         Phone.Tap("Jobs");
         Assert.Equal($"{RootUrl}/jobs", Address);
@@ -25,7 +25,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job4_TheMenuOpensFromTheTabBarAndARowNavigatesAndClosesIt()
+    public void TheMenuOpensFromTheTabBarAndARowNavigatesAndClosesIt()
     {
         Phone.Tap("Jobs");
         Phone.Tap("Menu");
@@ -42,7 +42,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job5_AtMostThreeItemsArePinnedInTabOrderAndKeptAcrossStarts()
+    public void AtMostThreeItemsArePinnedInTabOrderAndKeptAcrossStarts()
     {
         Phone.Tap("Menu");
         Phone.Pin("Messages");
@@ -64,7 +64,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job6_TheChosenThemeIsStoredAndReachesTheAppAndThePortalPage()
+    public void TheChosenThemeIsStoredAndReachesTheAppAndThePortalPage()
     {
         Phone.Tap("Menu");
         Phone.Tap("Preferences");
@@ -85,7 +85,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job7_FaqOpensTheBrowser()
+    public void FaqOpensTheBrowser()
     {
         Phone.Tap("Menu");
         Phone.Tap("FAQ");
@@ -94,7 +94,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job8_FeedbackAsksThenComposesAMailWithTheDeviceOrSaysItCannot()
+    public void FeedbackAsksThenComposesAMailWithTheDeviceOrSaysItCannot()
     {
         Phone.Tap("Menu");
         Phone.Answer(false);
@@ -115,7 +115,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job14_ThePageGetsThePositionOrTheError()
+    public void ThePageGetsThePositionOrTheError()
     {
         Phone.SetPosition(52.1, 5.25);
         Phone.Locate();
@@ -127,7 +127,7 @@ public class MainPageJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job15_BackClosesTheMenuThenGoesBackInThePortalThenLeaves()
+    public void BackClosesTheMenuThenGoesBackInThePortalThenLeaves()
     {
         Phone.Tap("Jobs");
         Phone.Tap("Menu");

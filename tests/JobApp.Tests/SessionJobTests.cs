@@ -26,14 +26,14 @@ public class SessionJobTests : PhoneTest
     });
 
     [Fact]
-    public void Job1_AStartWithoutASessionShowsTheSignInPage()
+    public void AStartWithoutASessionShowsTheSignInPage()
     {
         Assert.Equal("LoginPage", PageName);
         Assert.Equal($"{RootUrl}/identity/login?returnUrl=/signin", Address);
     }
 
     [Fact]
-    public void Job1_AStoredSessionOpensTheMainPageUntilItExpires()
+    public void AStoredSessionOpensTheMainPageUntilItExpires()
     {
         SignIn();
         Phone.Restart();
@@ -45,7 +45,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job2_SigningInEndsOnTheMainPageWithThePortalsTabBar()
+    public void SigningInEndsOnTheMainPageWithThePortalsTabBar()
     {
         SignIn();
 
@@ -56,7 +56,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job2_AWrongPasswordKeepsThePortalsFormAndTheSignInPage()
+    public void AWrongPasswordKeepsThePortalsFormAndTheSignInPage()
     {
         SignIn(password: "wrong");
 
@@ -66,7 +66,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job2_ARefusedSessionShowsTheErrorClearsTheSessionAndSignsInAgain()
+    public void ARefusedSessionShowsTheErrorClearsTheSessionAndSignsInAgain()
     {
         SignIn("carl");
         Assert.Contains("alert: Error: Something went wrong. Please try again.", Screen);
@@ -83,7 +83,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job9_SigningOutUnregistersClearsTheSessionAndRestartsOnceForTheNextUser()
+    public void SigningOutUnregistersClearsTheSessionAndRestartsOnceForTheNextUser()
     {
         SignIn();
         Assert.Single(NotificationHubClient.GetInstallations("jobapp-hub"), i => i.PushChannel == Phone.FcmToken);
@@ -106,7 +106,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job10_WithoutNetworkTheNoNetworkPageShowsUntilRefreshFindsItBack()
+    public void WithoutNetworkTheNoNetworkPageShowsUntilRefreshFindsItBack()
     {
         Phone.Offline();
         Phone.Restart();
@@ -121,7 +121,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job10_AMainPageLoadThatFailsOfflineShowsTheNoNetworkPage()
+    public void AMainPageLoadThatFailsOfflineShowsTheNoNetworkPage()
     {
         SignIn();
         Phone.Offline();
@@ -132,7 +132,7 @@ public class SessionJobTests : PhoneTest
     }
 
     [Fact]
-    public void Job11_AnIdentityAddressInTheMainPageChecksTheSessionAgain()
+    public void AnIdentityAddressInTheMainPageChecksTheSessionAgain()
     {
         SignIn();
         Phone.Open($"{RootUrl}/identity/login");
